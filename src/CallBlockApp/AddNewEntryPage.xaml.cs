@@ -3,7 +3,6 @@ using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.InteropServices;
@@ -11,7 +10,6 @@ using Microsoft.Phone.Shell;
 using CallBlockApp;
 using CallBlockApp.Effects;
 using System.Resources;
-using Microsoft.Phone.Info;
 
 namespace CallBlockApp
 {
