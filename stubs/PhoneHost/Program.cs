@@ -49,7 +49,7 @@ namespace PhoneHost
             {
                 try
                 {
-                    if (!Do(line.Trim()))
+                    if (!Do(line.TrimEnd('\r')))
                         break;
                 }
                 catch (Exception ex)
@@ -80,10 +80,16 @@ namespace PhoneHost
         // One action; false when it closes the app.
         public bool Do(string line)
         {
-            string[] words = line.Split(new[] { ' ' }, 2);
-            string argument = words.Length > 1 ? words[1].Trim() : "";
+            string[] words = line.TrimStart().Split(new[] { ' ' }, 2);
+            string argument = words.Length > 1 ? words[1] : "";
             string[] pair = argument.Split(new[] { ' ' }, 2);
             string value = pair.Length > 1 ? pair[1] : "";
+            FrameworkElement element = Elements(Page).FirstOrDefault(e => e.Name == pair[0]);
+            if (element == null && (words[0] == "type" || words[0] == "key" || words[0] == "pick"))
+            {
+                Console.WriteLine("not found: " + pair[0]);
+                return true;
+            }
             switch (words[0])
             {
                 case "":
@@ -92,19 +98,18 @@ namespace PhoneHost
                     Show();
                     break;
                 case "tap":
-                    Tap(argument);
+                    Tap(argument.Trim());
                     break;
                 case "type":
-                    TextBox textBox = (TextBox)Find(pair[0]);
-                    Raise(textBox, "GotFocus", new RoutedEventArgs());
-                    textBox.Text = value;
-                    Raise(textBox, "LostFocus", new RoutedEventArgs());
+                    Raise(element, "GotFocus", new RoutedEventArgs());
+                    ((TextBox)element).Text = value;
+                    Raise(element, "LostFocus", new RoutedEventArgs());
                     break;
                 case "key":
-                    Raise(Find(pair[0]), "KeyUp", new KeyEventArgs((Key)Enum.Parse(typeof(Key), value)));
+                    Raise(element, "KeyUp", new KeyEventArgs((Key)Enum.Parse(typeof(Key), value.Trim())));
                     break;
                 case "pick":
-                    Pick(Find(pair[0]), int.Parse(value));
+                    Pick(element, int.Parse(value.Trim()));
                     break;
                 case "back":
                     if (!app.RootFrame.CanGoBack)
@@ -112,7 +117,7 @@ namespace PhoneHost
                     app.RootFrame.GoBack();
                     break;
                 case "rotate":
-                    PageOrientation orientation = (PageOrientation)Enum.Parse(typeof(PageOrientation), argument);
+                    PageOrientation orientation = (PageOrientation)Enum.Parse(typeof(PageOrientation), argument.Trim());
                     Page.Orientation = orientation;
                     Raise(Page, "OrientationChanged", new OrientationChangedEventArgs(orientation));
                     break;
@@ -262,11 +267,6 @@ namespace PhoneHost
         private IEnumerable<ApplicationBarIconButton> AppBarButtons()
         {
             return Page.ApplicationBar == null ? Enumerable.Empty<ApplicationBarIconButton>() : Page.ApplicationBar.Buttons.OfType<ApplicationBarIconButton>();
-        }
-
-        private FrameworkElement Find(string name)
-        {
-            return Elements(Page).First(e => e.Name == name);
         }
 
         private static IEnumerable<FrameworkElement> Elements(FrameworkElement root)

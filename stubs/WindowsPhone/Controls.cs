@@ -123,7 +123,7 @@ namespace System.Windows.Controls
     public class ItemsControl : Control
     {
         private IEnumerable itemsSource;
-        internal List<FrameworkElement> ItemElements = new List<FrameworkElement>();
+        private List<FrameworkElement> itemElements;
 
         public ItemsControl()
         {
@@ -153,6 +153,12 @@ namespace System.Windows.Controls
             get { return (itemsSource ?? Items).Cast<object>().ToList(); }
         }
 
+        // Made when they are first needed after the items change.
+        internal List<FrameworkElement> ItemElements
+        {
+            get { return itemElements ?? (itemElements = ItemList.Select(CreateItemElement).ToList()); }
+        }
+
         internal override IEnumerable<FrameworkElement> LogicalChildren
         {
             get { return ItemElements; }
@@ -165,7 +171,7 @@ namespace System.Windows.Controls
 
         internal virtual void OnItemsChanged()
         {
-            ItemElements = ItemList.Select(CreateItemElement).ToList();
+            itemElements = null;
         }
 
         private FrameworkElement CreateItemElement(object item)
