@@ -146,8 +146,8 @@ namespace PhoneHost
         {
             Uri external = new Uri("app://external/");
             deactivatedPage = Page;
-            deactivatedPage.OnNavigatingFrom(new NavigatingCancelEventArgs(external, NavigationMode.New));
-            deactivatedPage.OnNavigatedFrom(new NavigationEventArgs(external, null, NavigationMode.New));
+            deactivatedPage.OnNavigatingFrom(new NavigatingCancelEventArgs());
+            deactivatedPage.OnNavigatedFrom(new NavigationEventArgs(external, NavigationMode.New));
             Raise(service, "Deactivated", new DeactivatedEventArgs());
             savedState = Copy(service.State);
             savedPageState = Copy(deactivatedPage.State);

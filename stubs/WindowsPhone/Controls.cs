@@ -187,7 +187,7 @@ namespace System.Windows.Controls
         }
     }
 
-    public enum SelectionMode { Single, Multiple, Extended }
+    public enum SelectionMode { Single, Multiple }
 
     public class ListBox : Selector
     {

@@ -67,7 +67,7 @@ namespace System.Windows.Media.Animation
 
 namespace System.Windows.Input
 {
-    public enum Key { None, Enter }
+    public enum Key { Enter }
 
     public class KeyEventArgs : RoutedEventArgs
     {
@@ -90,31 +90,19 @@ namespace System.Windows.Navigation
 
     public class NavigationEventArgs : EventArgs
     {
-        public NavigationEventArgs(Uri uri, object content, NavigationMode mode)
+        public NavigationEventArgs(Uri uri, NavigationMode mode)
         {
             Uri = uri;
-            Content = content;
             NavigationMode = mode;
         }
 
         public Uri Uri { get; private set; }
-
-        public object Content { get; private set; }
 
         public NavigationMode NavigationMode { get; private set; }
     }
 
     public class NavigatingCancelEventArgs : EventArgs
     {
-        public NavigatingCancelEventArgs(Uri uri, NavigationMode mode)
-        {
-            Uri = uri;
-            NavigationMode = mode;
-        }
-
-        public Uri Uri { get; private set; }
-
-        public NavigationMode NavigationMode { get; private set; }
     }
 
     public class NavigationFailedEventArgs : EventArgs

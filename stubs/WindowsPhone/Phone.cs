@@ -20,7 +20,7 @@ using Microsoft.Phone.Shell;
 
 namespace Microsoft.Phone.Controls
 {
-    public enum PageOrientation { None, Portrait, Landscape, PortraitUp, PortraitDown, LandscapeLeft, LandscapeRight }
+    public enum PageOrientation { Portrait, Landscape, PortraitUp, LandscapeLeft, LandscapeRight }
 
     public enum SupportedPageOrientation { Portrait, Landscape, PortraitOrLandscape }
 
@@ -79,7 +79,7 @@ namespace Microsoft.Phone.Controls
         public bool Navigate(Uri source)
         {
             PhoneApplicationPage from = Content as PhoneApplicationPage;
-            from?.OnNavigatingFrom(new NavigatingCancelEventArgs(source, NavigationMode.New));
+            from?.OnNavigatingFrom(new NavigatingCancelEventArgs());
             PhoneApplicationPage to = CreatePage(source);
             if (from != null)
                 backStack.Push(from);
@@ -90,7 +90,7 @@ namespace Microsoft.Phone.Controls
         public void GoBack()
         {
             PhoneApplicationPage from = (PhoneApplicationPage)Content;
-            from.OnNavigatingFrom(new NavigatingCancelEventArgs(backStack.Peek().Uri, NavigationMode.Back));
+            from.OnNavigatingFrom(new NavigatingCancelEventArgs());
             Show(backStack.Pop(), from, NavigationMode.Back);
         }
 
@@ -108,9 +108,9 @@ namespace Microsoft.Phone.Controls
         {
             to.NavigationService = new NavigationService(this);
             Content = to;
-            from?.OnNavigatedFrom(new NavigationEventArgs(to.Uri, to, mode));
-            to.OnNavigatedTo(new NavigationEventArgs(to.Uri, to, mode));
-            Navigated?.Invoke(this, new NavigationEventArgs(to.Uri, to, mode));
+            from?.OnNavigatedFrom(new NavigationEventArgs(to.Uri, mode));
+            to.OnNavigatedTo(new NavigationEventArgs(to.Uri, mode));
+            Navigated?.Invoke(this, new NavigationEventArgs(to.Uri, mode));
         }
     }
 
@@ -211,10 +211,7 @@ namespace Microsoft.Phone.Shell
     {
         public ApplicationBarIconButton(Uri iconUri)
         {
-            IconUri = iconUri;
         }
-
-        public Uri IconUri { get; set; }
 
         public string Text { get; set; }
 
@@ -260,7 +257,7 @@ namespace Microsoft.Phone.Shell
 
 namespace Microsoft.Phone.Tasks
 {
-    public enum TaskResult { None, OK, Cancel }
+    public enum TaskResult { OK, Cancel }
 
     public class TaskEventArgs : EventArgs
     {

@@ -35,7 +35,7 @@ namespace System.Windows
 
         internal void RaiseUnhandledException(Exception exception)
         {
-            UnhandledException?.Invoke(this, new ApplicationUnhandledExceptionEventArgs(exception));
+            UnhandledException?.Invoke(this, new ApplicationUnhandledExceptionEventArgs());
         }
 
         // resourceLocator: "/<assembly>;component/<path>.xaml"
@@ -56,17 +56,11 @@ namespace System.Windows
 
     public class ApplicationUnhandledExceptionEventArgs : EventArgs
     {
-        public ApplicationUnhandledExceptionEventArgs(Exception exception)
-        {
-            ExceptionObject = exception;
-        }
-
-        public Exception ExceptionObject { get; private set; }
     }
 
     public enum MessageBoxButton { OK, OKCancel }
 
-    public enum MessageBoxResult { None, OK, Cancel }
+    public enum MessageBoxResult { OK, Cancel }
 
     // The host is the user: a message is printed, and an OK/Cancel box reads "ok" or "cancel".
     public static class MessageBox
@@ -118,10 +112,7 @@ namespace System.Windows
     {
         public Duration(TimeSpan timeSpan)
         {
-            TimeSpan = timeSpan;
         }
-
-        public TimeSpan TimeSpan { get; private set; }
     }
 
     public class UIElement : DependencyObject
