@@ -27,22 +27,12 @@ namespace System.Windows.Controls
         public UIElement Content
         {
             get { return content; }
-            set { content = value; Adopt(this, value); }
+            set { content = value; Adopt(value); }
         }
 
         internal override IEnumerable<FrameworkElement> LogicalChildren
         {
             get { return new[] { content as FrameworkElement }.Where(c => c != null); }
-        }
-
-        internal static void Adopt(FrameworkElement parent, object child)
-        {
-            FrameworkElement element = child as FrameworkElement;
-            if (element != null)
-            {
-                element.parent = parent;
-                element.UpdateBindings();
-            }
         }
     }
 
@@ -53,7 +43,7 @@ namespace System.Windows.Controls
         public object Content
         {
             get { return content; }
-            set { content = value; UserControl.Adopt(this, value); }
+            set { content = value; Adopt(value); }
         }
 
         internal override IEnumerable<FrameworkElement> LogicalChildren
@@ -108,7 +98,7 @@ namespace System.Windows.Controls
         protected override void InsertItem(int index, UIElement item)
         {
             base.InsertItem(index, item);
-            UserControl.Adopt(owner, item);
+            owner.Adopt(item);
         }
     }
 
@@ -182,7 +172,7 @@ namespace System.Windows.Controls
                 element = ItemTemplate != null ? (FrameworkElement)ItemTemplate.LoadContent() : new TextBlock { Text = item?.ToString() };
                 element.DataContext = item;
             }
-            UserControl.Adopt(this, element);
+            Adopt(element);
             return element;
         }
     }

@@ -163,6 +163,17 @@ namespace System.Windows
             names[name] = element;
         }
 
+        // A child takes this element as its parent, and so its inherited DataContext.
+        internal void Adopt(object child)
+        {
+            FrameworkElement element = child as FrameworkElement;
+            if (element != null)
+            {
+                element.parent = this;
+                element.UpdateBindings();
+            }
+        }
+
         internal virtual IEnumerable<FrameworkElement> LogicalChildren
         {
             get { yield break; }
