@@ -74,8 +74,8 @@ namespace CallBlockApp
             }
 
             string[] strContext = MyContextData.Split('$');
-            strName = strContext[1];
-            strNum = strContext[2];
+            strName = Uri.UnescapeDataString(strContext[1]);
+            strNum = Uri.UnescapeDataString(strContext[2]);
             nCriteria = Convert.ToInt32(strContext[3]);
             MainPage.m_eReturnFrom = ReturnFrom_t.RETURNFROM_APPXAML;
             MainPage.InitializeData();
@@ -88,7 +88,7 @@ namespace CallBlockApp
 
         private void Application_Deactivated(object sender, DeactivatedEventArgs e)
         {
-            MyContextData = string.Format("{0}${1}${2}${3}$", MainPage.m_nSelectedIndex, strName, strNum, nCriteria.ToString());
+            MyContextData = string.Format("{0}${1}${2}${3}$", MainPage.m_nSelectedIndex, Uri.EscapeDataString(strName), Uri.EscapeDataString(strNum), nCriteria.ToString());
             PhoneApplicationService.Current.State["MyContextData"] = MyContextData;
         }
 

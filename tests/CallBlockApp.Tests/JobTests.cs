@@ -115,11 +115,11 @@ namespace CallBlockApp.Tests
         {
             MainPage.WriteBlockedUserInfo2File(AnnAndBob);
 
-            string edit = Run("pick ListBox_BlockedList 1", "type TextBox_CallName Robert", "pick listpicker_CallBlockCriteria 2",
+            string edit = Run("pick ListBox_BlockedList 1", "type TextBox_CallName Rob$ert", "pick listpicker_CallBlockCriteria 2",
                               "deactivate", "activate", "show");
             Assert.Equal(new[] { "page: /MainPage.xaml", "page: /EditDetailsPage.xaml", "page: /EditDetailsPage.xaml" }, Lines(edit, "page:"));
             Assert.Contains("TextBox_CallNum: 0102222\n", edit);
-            Assert.Contains("TextBox_CallName: Robert\n", edit);
+            Assert.Contains("TextBox_CallName: Rob$ert\n", edit);
             Assert.Contains("listpicker_CallBlockCriteria: Includes\n", edit);
 
             string remove = Run("tap Remove blocked numbers", "pick ListBox_BlockedList 1", "deactivate", "activate", "tap Remove", "ok");
