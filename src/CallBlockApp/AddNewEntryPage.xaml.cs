@@ -205,7 +205,8 @@ namespace CallBlockApp
                 strFinalUserInfo = MainPage.m_strBlockedUserInfo + strUserInfoForWrite + '$';
                 strRildUserInfo = strUserInfoForWrite + '$';
                 UInt32 uiOperModeForRild = Convert.ToUInt32(OperationMode_t.OPMODE_ADD);
-                if (MainPage.SendUpdateInfo2RIL(uiOperModeForRild, strRildUserInfo) &&
+                bool bIsRilUpdated = MainPage.SendUpdateInfo2RIL(uiOperModeForRild, strRildUserInfo);
+                if (bIsRilUpdated &&
                     MainPage.WriteBlockedUserInfo2File(strFinalUserInfo)) 
                 {
                     MainPage.CallBlockList.Add(new CallBlockData() 
@@ -216,6 +217,14 @@ namespace CallBlockApp
                                 WANTTODELETE = false 
                                 });
                     MessageBox.Show("'" + TextBox_CallName.Text + "' " + CallBlockApp.Res.ResContainer.WP7_CALLBLK_MESSAGE_ADD_SUCCESS);
+                }
+                else
+                {
+                    // Not saved: the error is shown; take the entry back out of the radio layer and stay with the input
+                    if (bIsRilUpdated)
+                        MainPage.SendUpdateInfo2RIL(Convert.ToUInt32(OperationMode_t.OPMODE_DELETEMORE), strRildUserInfo);
+                    isSaveRunning = false;
+                    return;
                 }
                 MainPage.m_eReturnFrom = ReturnFrom_t.RETURNFROM_ADD;
                 isSaveRunning = false;

@@ -186,7 +186,8 @@ namespace CallBlockApp
             }
             string strEditContent2Ril = strBlockValue + "$" + strBlockInfo2Ril + "$";
 
-            if (MainPage.SendUpdateInfo2RIL(Convert.ToUInt32(OperationMode_t.OPMODE_EDIT), strEditContent2Ril) &&
+            bool bIsRilUpdated = MainPage.SendUpdateInfo2RIL(Convert.ToUInt32(OperationMode_t.OPMODE_EDIT), strEditContent2Ril);
+            if (bIsRilUpdated &&
                 MainPage.WriteBlockedUserInfo2File(strContent2Write))
             {
                 int l_dx = MainPage.m_nSelectedIndex;
@@ -197,6 +198,14 @@ namespace CallBlockApp
 
                 MainPage.m_nSelectedIndex = l_dx;
                 MessageBox.Show("'" + TextBox_CallName.Text + "' " + CallBlockApp.Res.ResContainer.WP7_CALLBLK_MESSAGE_EDIT_SUCCESS);
+            }
+            else
+            {
+                // Not saved: the error is shown; put the old entry back in the radio layer and stay with the edit
+                if (bIsRilUpdated)
+                    MainPage.SendUpdateInfo2RIL(Convert.ToUInt32(OperationMode_t.OPMODE_EDIT), strBlockInfo2Ril + "$" + strBlockValue + "$");
+                isSaveRunning = false;
+                return;
             }
             MainPage.m_eReturnFrom = ReturnFrom_t.RETURNFROM_EDIT;
             isSaveRunning = false;

@@ -117,6 +117,11 @@ namespace CallBlockApp
 
                         MessageBox.Show(CallBlockApp.Res.ResContainer.WP7_CALLBLK_MESSAGE_DELETE_DELETED + " : \n" + strDeleteNames);
                     }
+                    else
+                    {
+                        // Not saved: the error is shown; the entries stay, so put them back in the radio layer
+                        MainPage.SendUpdateInfo2RIL(Convert.ToUInt32(OperationMode_t.OPMODE_ADD), strDeleteInfo2Update);
+                    }
                     //Navigate back to MainPage
                     if (NavigationService.CanGoBack)
                     {

@@ -1,3 +1,5 @@
+using System.IO;
+using System.IO.IsolatedStorage;
 using System.Linq;
 using Xunit;
 
@@ -86,6 +88,45 @@ namespace CallBlockApp.Tests
                                  "message: You can create up to 200 blocked entries." }, Lines(output, "message:"));
             Assert.Single(Lines(output, "contacts:"));
             Assert.Equal("/MainPage.xaml", Lines(output, "page: ").Last().Substring(6));
+        }
+
+        // Standard input of a launched app whose list file then can't be written: a folder takes its place.
+        private class UnwritableListInput : StringReader
+        {
+            private bool isListUnwritable;
+
+            public UnwritableListInput(params string[] actions) : base(string.Join("\n", actions) + "\n") { }
+
+            public override string ReadLine()
+            {
+                if (!isListUnwritable)
+                {
+                    IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication();
+                    store.DeleteFile("BlockedUserInfo.txt");
+                    store.CreateDirectory("BlockedUserInfo.txt");
+                    isListUnwritable = true;
+                }
+                return base.ReadLine();
+            }
+        }
+
+        [Fact]
+        public void ASaveThatFailsKeepsTheInputAndTakesTheRadioLayerBack()
+        {
+            MainPage.WriteBlockedUserInfo2File("Ann@0101111@0$");
+
+            string output = Run(new UnwritableListInput("tap New number or name", "type TextBox_CallName Dan", "type TextBox_CallNum 0104444",
+                                                        "tap Save", "show", "tap Cancel", "ok",
+                                                        "pick ListBox_BlockedList 0", "type TextBox_CallName Annie", "tap Save", "show", "back",
+                                                        "tap Remove blocked numbers", "pick ListBox_BlockedList 0", "tap Remove", "ok", "show"));
+
+            Assert.Contains("RIL: CallBlockerUpdateInfo Dan@0104444@0$ 0\nmessage: Save blocked entry data has failed.\nRIL: CallBlockerUpdateInfo Dan@0104444@0$ 3\n", output);
+            Assert.Contains("TextBox_CallName: Dan\n", output);
+            Assert.Contains("RIL: CallBlockerUpdateInfo Ann@0101111@0$Annie@0101111@0$ 1\nmessage: Save blocked entry data has failed.\n" +
+                            "RIL: CallBlockerUpdateInfo Annie@0101111@0$Ann@0101111@0$ 1\n", output);
+            Assert.Contains("TextBox_CallName: Annie\n", output);
+            Assert.Contains("RIL: CallBlockerUpdateInfo Ann@0101111@0$ 3\nmessage: Save blocked entry data has failed.\nRIL: CallBlockerUpdateInfo Ann@0101111@0$ 0\n", output);
+            Assert.EndsWith("ListBox_BlockedList:\n  0: Ann | 0101111 | Exactly the same as\n", output);
         }
 
         [Fact]

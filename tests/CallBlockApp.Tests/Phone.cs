@@ -18,16 +18,23 @@ namespace CallBlockApp.Tests
             IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication();
             foreach (string file in store.GetFileNames("*"))
                 store.DeleteFile(file);
+            foreach (string directory in store.GetDirectoryNames("*"))
+                store.DeleteDirectory(directory);
         }
 
         // Runs the app on the stand-in phone, as the README's start command does, with the actions
         // typed on standard input; gives back what it printed.
         protected static string Run(params string[] actions)
         {
+            return Run(new StringReader(string.Join("\n", actions) + "\n"));
+        }
+
+        protected static string Run(TextReader actions)
+        {
             TextReader input = Console.In;
             TextWriter output = Console.Out;
             StringWriter printed = new StringWriter();
-            Console.SetIn(new StringReader(string.Join("\n", actions) + "\n"));
+            Console.SetIn(actions);
             Console.SetOut(printed);
             try
             {
