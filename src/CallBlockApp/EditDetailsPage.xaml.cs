@@ -150,8 +150,7 @@ namespace CallBlockApp
             string[] strArr = MainPage.m_strBlockedUserInfo.Split('$');
             int nLengthOld = strArr.ToList().Count - 1;
             string strContent2Write = "";
-            string str1, str3;
-            string str2 = TextBox_CallNum.Text;
+            string strNum = TextBox_CallNum.Text;
 
             for (int i = 0; i < nLengthOld; i++)
             {
@@ -163,10 +162,9 @@ namespace CallBlockApp
                 else
                 {
                     strContent2Write += strArr[i] + "$";
-                    string[] strArr1 = strArr[i].Split('@');
+                    string[] strInfo = strArr[i].Split('@');
 
-                    str1 = strArr1[1];
-                    if (str1.CompareTo(str2) == 0)
+                    if (strInfo[1].CompareTo(strNum) == 0)
                     {
                         MessageBox.Show(string.Format(CallBlockApp.Res.ResContainer.WP7_CALLBLK_MESSAGE_NUMBER_ALREADYPRESENT));
                         TextBox_CallNum.Focus();
@@ -174,7 +172,7 @@ namespace CallBlockApp
                         isSaveRunning = false;
                         return;
                     }
-                    if (strArr1[0].CompareTo(TextBox_CallName.Text) == 0)
+                    if (strInfo[0].CompareTo(TextBox_CallName.Text) == 0)
                     {
                         MessageBox.Show(string.Format(CallBlockApp.Res.ResContainer.WP7_CALLBLK_MESSAGE_NAME_ALREADYPRESENT));
                         TextBox_CallName.Focus();
@@ -190,13 +188,11 @@ namespace CallBlockApp
             if (bIsRilUpdated &&
                 MainPage.WriteBlockedUserInfo2File(strContent2Write))
             {
-                int l_dx = MainPage.m_nSelectedIndex;
                 MainPage.CallBlockList[MainPage.m_nSelectedIndex].CALLBLOCKNAME = TextBox_CallName.Text;
                 MainPage.CallBlockList[MainPage.m_nSelectedIndex].CALLBLOCKNUM = TextBox_CallNum.Text;
                 MainPage.CallBlockList[MainPage.m_nSelectedIndex].CALLBLOCKCRITERIA = listpicker_CallBlockCriteria.SelectedIndex;
                 MainPage.CallBlockList[MainPage.m_nSelectedIndex].WANTTODELETE = false;
 
-                MainPage.m_nSelectedIndex = l_dx;
                 MessageBox.Show("'" + TextBox_CallName.Text + "' " + CallBlockApp.Res.ResContainer.WP7_CALLBLK_MESSAGE_EDIT_SUCCESS);
             }
             else
@@ -250,14 +246,13 @@ namespace CallBlockApp
         }
         private string TrimPhoneNumber(string strInputStr)
         {
-            string strInputStr1 = strInputStr;
             string strTrimmedNumber = "";
 
-            for (int i = 0; i < strInputStr1.Length; i++)
+            for (int i = 0; i < strInputStr.Length; i++)
             {
-                if (char.IsDigit(strInputStr1[i]))
+                if (char.IsDigit(strInputStr[i]))
                 {
-                    strTrimmedNumber = strTrimmedNumber + strInputStr1[i];
+                    strTrimmedNumber = strTrimmedNumber + strInputStr[i];
                 }
             }
             return strTrimmedNumber;
