@@ -164,7 +164,7 @@ namespace CallBlockApp
                 if (MainPage.m_strBlockedUserInfo != null)
                 {
                     strParseInfo = MainPage.m_strBlockedUserInfo.Split('$');
-                    nCount = strParseInfo.ToList().Count - 1;
+                    nCount = strParseInfo.Length - 1;
 
                     string strNum = TextBox_CallNum.Text;
                     // 기존 데이터에도 같은 이름/번호가 있다면

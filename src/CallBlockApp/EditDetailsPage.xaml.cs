@@ -148,7 +148,7 @@ namespace CallBlockApp
 
             strBlockInfo2Ril = string.Format("{0}@{1}@{2}", TextBox_CallName.Text, TextBox_CallNum.Text, listpicker_CallBlockCriteria.SelectedIndex.ToString());
             string[] strArr = MainPage.m_strBlockedUserInfo.Split('$');
-            int nLengthOld = strArr.ToList().Count - 1;
+            int nLengthOld = strArr.Length - 1;
             string strContent2Write = "";
             string strNum = TextBox_CallNum.Text;
 

@@ -69,10 +69,10 @@ namespace CallBlockApp
                 if (m_strBlockedHistory != null)
                 {
                     strHistory = m_strBlockedHistory.Split('$');
-                    int d_Count = strHistory.ToList().Count - 1;
-                    for (int i_rIndex = d_Count - 1; i_rIndex >= 0; i_rIndex--)
+                    int nCount = strHistory.Length - 1;
+                    for (int i = nCount - 1; i >= 0; i--)
                     {
-                        string[] strItem = strHistory[i_rIndex].Split('@');
+                        string[] strItem = strHistory[i].Split('@');
                         string strDetails = strItem[0] + ", " + strItem[2];
                         BlockedHistoryList.Add(new CallBlockHistoryData()
                         {
